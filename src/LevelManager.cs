@@ -127,8 +127,8 @@ public class LevelManager : MonoBehaviour
             trainObject.name = train.trainColor + " " + train.trainType + " Train";
             trainObject.GetComponent<Train>().direction = train.spawnDirection;
             trainObject.GetComponent<Train>().applyMaterial(trainMaterials.GetMaterial(train.trainColor));
-            // Locomotives move at 7, Normal trains at 5 and every other type at 3.
-            trainObject.GetComponent<Train>().speed = (train.trainType == TrainType.Locomotive) ? 7 : ((train.trainType == TrainType.Normal) ? 5 : 3);
+            // Fast trains move at 7, Normal trains at 5 and every other type at 3.
+            trainObject.GetComponent<Train>().speed = (train.trainType == TrainType.Fast) ? 7 : ((train.trainType == TrainType.Normal) ? 5 : 3);
             // The "Train" tag must be defined in the project, or Unity throws here.
             trainObject.tag = "Train";
         }

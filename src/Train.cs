@@ -141,9 +141,9 @@ public class Train : MonoBehaviour
 
     private void onEnterTile()
     {
-        if (currentTile.type == TileType.Rail)
+        if (currentTile.type == TileType.Track)
         {
-            // The rail must line up with the track child's right or its negative forward,
+            // The track must line up with the track child's right or its negative forward,
             // otherwise the train crashes.
             if (currentTile.track.transform.GetChild(0).right != direction && -currentTile.track.transform.GetChild(0).forward != direction)
             {
