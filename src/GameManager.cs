@@ -99,12 +99,13 @@ public class GameManager : MonoBehaviour
         levelSelectorScreen.gameObject.SetActive(false);
         mainScreen.SetActive(true);
 
-        // Null means there is no save file yet, so the defaults are written and shown.
+        // Null means there is no save file yet, so the defaults are written, held and shown.
         DataController.saveData = DataController.loadSaveData();
 
         if (DataController.saveData == null)
         {
             DataController.saveLevelData(defaultSaveData);
+            DataController.saveData = defaultSaveData;
             levelSelector.SaveData = defaultSaveData;
 
         }
@@ -183,7 +184,7 @@ public class GameManager : MonoBehaviour
         winScreen.SetActive(true);
 
         int i = 0;
-        int stars = level.getStarCount(LeverUseCount);
+        int stars = level.getStarCount(level.switchCount[0] - LeverUseCount);
 
 
 

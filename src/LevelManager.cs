@@ -86,8 +86,8 @@ public class LevelManager : MonoBehaviour
 
     private void OnCompleteLevelEvent()
     {
-        // Stars are computed from the lever counter's value at completion.
-        LevelSelector.instance.completeLevel(level.levelIndex, level.getStarCount(GameManager.LeverUseCount));
+        // Stars are computed from the switches used: the budget less the lever counter.
+        LevelSelector.instance.completeLevel(level.levelIndex, level.getStarCount(level.switchCount[0] - GameManager.LeverUseCount));
     }
 
     private void StartLevel()

@@ -82,6 +82,7 @@ public class LevelSelector : MonoBehaviour
                 DataController.saveData.saveData[data.levelIndex].locked = false;
             }
             DataController.saveLevelData(DataController.saveData);
+            updateUI();
         }
 
     }
