@@ -64,7 +64,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
 
         // Returns the target itself once it is within reach.
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)

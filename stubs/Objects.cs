@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None, DontSave = 52 }
+    public enum HideFlags { None, DontSave }
 
     public class Object
     {
@@ -155,7 +155,6 @@ namespace UnityEngine
 
         public Vector3 right => rotation * Vector3.right;
         public Vector3 forward => rotation * Vector3.forward;
-        public int childCount => children.Count;
 
         public Transform GetChild(int index) => children[index];
         public Transform Find(string name) => children.FirstOrDefault(c => c.gameObject.name == name);
