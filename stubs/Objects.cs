@@ -111,11 +111,11 @@ namespace UnityEngine
             var copy = new GameObject(original.name) { tag = original.tag, layer = original.layer, activeSelf = original.activeSelf };
             copy.transform.Attach(parent);
             copies[original] = copy;
-            foreach (Component c in original.components)
+            copies[original.transform] = copy.transform;
+            foreach (Component c in original.components.Where(c => !(c is Transform)))
             {
-                Component made = c is Transform ? copy.transform : (Component)Activator.CreateInstance(c.GetType(), true);
-                if (made != copy.transform)
-                    copy.Attach(made);
+                var made = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.Attach(made);
                 copies[c] = made;
             }
             foreach (Transform child in original.transform)
