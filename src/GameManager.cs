@@ -237,7 +237,9 @@ public class GameManager : MonoBehaviour
     {
         canInteract = false;
         winScreen.SetActive(false);
+        crashScreen.SetActive(false);
         wrongStationScreen.SetActive(false);
+        pauseScreen.SetActive(false);
         mainScreen.SetActive(true);
         levelSelectorScreen.gameObject.SetActive(false);
 

@@ -33,16 +33,17 @@ public class Interactable : MonoBehaviour
     }
 
     /// <summary>
-    /// Entering along right leaves along forward, and entering along -forward leaves along -right.
+    /// Entering along the turning piece's right leaves along its forward, and entering along its
+    /// -forward leaves along its -right.
     /// Any other direction passes through unchanged.
     /// </summary>
     public Vector3 getNextDirection(Vector3 direction)
     {
         Vector3 newDirection = direction;
-        if (direction == transform.right)
-            newDirection = transform.forward;
-        else if (direction == -transform.forward)
-            newDirection = -transform.right;
+        if (direction == track.transform.right)
+            newDirection = track.transform.forward;
+        else if (direction == -track.transform.forward)
+            newDirection = -track.transform.right;
 
 
         return newDirection;
@@ -57,7 +58,8 @@ public class Interactable : MonoBehaviour
         else if (direction == -transform.forward)
             newDirection = -transform.right;
 
-        return LevelManager.getNextTile(LevelManager.getTileFromPosition(transform.position), newDirection);
+        // The level's lookup turns the entering direction along the curve itself.
+        return LevelManager.getNextTile(LevelManager.getTileFromPosition(transform.position), direction);
     }
 
     private IEnumerator Rotate(Vector3 axis, float angle, float duration = 1.0f)

@@ -38,7 +38,7 @@ public class LevelSelector : MonoBehaviour
         }
 
         // Page index picks a fixed slice: index 1 with maxLevels 3 shows entries 3, 4 and 5.
-        for (int i = index * maxLevels; i < (index + 1) * maxLevels; i++)
+        for (int i = index * maxLevels; i < (index + 1) * maxLevels && i < saveData.saveData.Count; i++)
         {
             SaveData data = saveData.saveData[i];
             var clone = Instantiate(prefab, transform.position, transform.rotation, container);
@@ -50,8 +50,8 @@ public class LevelSelector : MonoBehaviour
     }
     public void nextPage()
     {
-        // Page count uses integer division, so 7 entries with 3 per page give pages 0 and 1 only.
-        if (index + 1 < (saveData.saveData.Count / maxLevels))
+        // A last page may be partial: 7 entries with 3 per page give pages 0, 1 and 2.
+        if ((index + 1) * maxLevels < saveData.saveData.Count)
         {
             index += 1;
             updateUI();

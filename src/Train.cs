@@ -1,6 +1,7 @@
 using System;
 using CustomEvents;
 using UnityEngine;
+using EventType = CustomEvents.EventType;
 
 public class Train : MonoBehaviour
 {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -23,7 +24,7 @@ public class GameTests
         return new Host();
     }
 
-    static LevelSaveData Unlocked() => new LevelSaveData { saveData = Enumerable.Range(1, 6).Select(i => new SaveData(i, false, 0)).ToList() };
+    static LevelSaveData Unlocked(int count = 6) => new LevelSaveData { saveData = Enumerable.Range(1, count).Select(i => new SaveData(i, false, 0)).ToList() };
 
     public static Host Play(int level, bool unlocked = false)
     {
@@ -62,6 +63,12 @@ public class GameTests
         Assert.Contains("levels: 4 --- | 5 --- | 6 ---", host.Run("nextpage"));
         Assert.Contains("levels: 4 --- | 5 --- | 6 ---", host.Run("nextpage"));
         Assert.Contains("levels: 1 --- | 2 --- | 3 ---", host.Run("prevpage"));
+
+        // A last page with fewer entries than a page holds.
+        host = Start(Unlocked(4));
+        host.Run("levels");
+        Assert.EndsWith("levels: 4 ---", host.Run("nextpage"));
+        Assert.EndsWith("levels: 4 ---", host.Run("nextpage"));
     }
 
     [Fact]
@@ -111,6 +118,7 @@ public class GameTests
         Assert.InRange(piece.right.x, -0.8f, -0.6f);
         host.Run("wait 1");
         Assert.True(piece.right == before * Vector3.back);
+        Assert.True(GameManager.level.tiles[1, 1].track.GetComponent<Interactable>().getNextDirection(piece.right) == piece.forward);
         Assert.Contains("levers: 1x", host.Run("click 2 1"));
         Assert.Contains("levers: 0x", host.Run("click 1 1"));
         host.Run("wait 2.1");
@@ -132,8 +140,10 @@ public class GameTests
         Assert.Single(Trains());
         Assert.Equal(at, Trains()[0].position);
 
-        Assert.Contains("screens: Crash Screen", Play(3, true).Run("wait 12"));
+        host = Play(3, true);
+        Assert.Contains("screens: Crash Screen", host.Run("wait 12"));
         Assert.Equal(2, Trains().Count);
+        Assert.Contains("screens: Main Screen" + Environment.NewLine, host.Run("menu"));
     }
 
     [Fact]
@@ -187,6 +197,10 @@ public class GameTests
         host.Run("wait 3.1");
         Assert.DoesNotContain("train:", host.Run("restart"));
         Assert.Contains("screens: Main Screen", host.Run("menu"));
+        host.Run("levels");
+        host.Run("play 2");
+        host.Run("pause");
+        Assert.Contains("screens: Main Screen" + Environment.NewLine, host.Run("menu"));
         File.Delete(DataController.FILE_PATH);
         host.Run("quit");
         Assert.True(Engine.hasQuit);

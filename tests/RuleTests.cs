@@ -44,6 +44,7 @@ public class RuleTests
         Assert.Null(level.getNextTile(curve, Vector3.right));
         Assert.Null(level.getNextTile(curve, Vector3.back));
         Assert.Same(main, level.getNextTile(curve, Vector3.forward));
+        Assert.Same(main, curve.track.GetComponent<Interactable>().getNextTile(Vector3.forward));
     }
 
     [Fact]
