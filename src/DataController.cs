@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class DataController
 {
-    public static string FILE_PATH = Application.persistentDataPath + "save.sav";
+    public static string FILE_PATH = Path.Combine(Application.persistentDataPath, "save.sav");
     public static LevelSaveData saveData;
 
     public static void saveLevelData(LevelSaveData levelSaveData)

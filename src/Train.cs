@@ -52,8 +52,8 @@ public class Train : MonoBehaviour
         EventManager.registerEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
         EventManager.registerEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
 
-        EventManager.registerEventListener(EventType.PauseGame, () => { alive = false; });
-        EventManager.registerEventListener(EventType.ContinueGame, () => { alive = true; });
+        EventManager.registerEventListener(EventType.PauseGame, disableTrain);
+        EventManager.registerEventListener(EventType.ContinueGame, enableTrain);
     }
 
     void OnDisable()
@@ -62,13 +62,18 @@ public class Train : MonoBehaviour
         EventManager.unregisterEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
         EventManager.unregisterEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
 
-        EventManager.unregisterEventListener(EventType.PauseGame, () => { alive = false; });
-        EventManager.unregisterEventListener(EventType.ContinueGame, () => { alive = true; });
+        EventManager.unregisterEventListener(EventType.PauseGame, disableTrain);
+        EventManager.unregisterEventListener(EventType.ContinueGame, enableTrain);
     }
 
     void disableTrain()
     {
         alive = false;
+    }
+
+    void enableTrain()
+    {
+        alive = true;
     }
     /// <summary>
     /// Only the four axis directions set a rotation; any other vector leaves it unchanged.

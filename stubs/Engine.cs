@@ -94,8 +94,8 @@ namespace UnityEngine
     {
         public static int targetFrameRate;
 
-        // The folder the program runs in, ending with a separator.
-        public static string persistentDataPath => Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
+        // The folder the program runs in.
+        public static string persistentDataPath => Directory.GetCurrentDirectory();
 
         // Sends OnApplicationQuit to the live behaviours; the host then stops stepping.
         public static void Quit()

@@ -29,7 +29,7 @@ namespace CustomEvents
         {
             // An exception in one listener stops the ones after it.
             if (events.ContainsKey(eventType))
-                events[eventType]();
+                events[eventType]?.Invoke();
 
         }
     }
