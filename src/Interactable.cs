@@ -51,13 +51,6 @@ public class Interactable : MonoBehaviour
 
     public Tile getNextTile(Vector3 direction)
     {
-
-        Vector3 newDirection = direction;
-        if (direction == transform.right)
-            newDirection = transform.forward;
-        else if (direction == -transform.forward)
-            newDirection = -transform.right;
-
         // The level's lookup turns the entering direction along the curve itself.
         return LevelManager.getNextTile(LevelManager.getTileFromPosition(transform.position), direction);
     }
