@@ -37,15 +37,15 @@ public class GameManager : MonoBehaviour
     {
         get
         {
-            return leverUserCount;
+            return leverUseCount;
         }
         set
         {
-            leverUserCount = value;
-            instance.leverUseCountText.text = (leverUserCount).ToString() + "x";
+            leverUseCount = value;
+            instance.leverUseCountText.text = leverUseCount.ToString() + "x";
         }
     }
-    private static int leverUserCount = 0;
+    private static int leverUseCount = 0;
     [Header("Interactions")]
     public LayerMask interactableLayer;
     private static int score = 0;
@@ -205,7 +205,7 @@ public class GameManager : MonoBehaviour
     {
         canInteract = true;
         Score = 0;
-        winScreen.gameObject.SetActive(false);
+        winScreen.SetActive(false);
         crashScreen.SetActive(false);
         wrongStationScreen.SetActive(false);
         pauseScreen.SetActive(false);
