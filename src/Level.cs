@@ -103,7 +103,6 @@ public class Level : ScriptableObject
         Vector3 newDirection = direction;
         if (currentTile.type == TileType.Track)
         {
-            newDirection = direction;
             // Rounding snaps the rotated axes to whole -1, 0 or 1 components so they can match a
             // grid direction.
             if (direction == roundVector(currentTile.track.transform.GetChild(0).right))
@@ -114,8 +113,8 @@ public class Level : ScriptableObject
                 return null;
         }
 
-        int x = Mathf.FloorToInt(currentTile.x + Mathf.RoundToInt(newDirection.x));
-        int z = Mathf.FloorToInt(currentTile.y + Mathf.RoundToInt(newDirection.z));
+        int x = currentTile.x + Mathf.RoundToInt(newDirection.x);
+        int z = currentTile.y + Mathf.RoundToInt(newDirection.z);
 
         if (x < 0 || x >= levelSize.x || z < 0 || z >= levelSize.y)
             return null;

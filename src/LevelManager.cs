@@ -103,7 +103,7 @@ public class LevelManager : MonoBehaviour
         generateLevel();
         // map.width / 2 is integer division: width 9 and scale 5 give x = 20. Height and depth are
         // fixed.
-        Camera.main.transform.position = new Vector3(Mathf.FloorToInt(map.width / 2) * scale, 40, -43);
+        Camera.main.transform.position = new Vector3(map.width / 2 * scale, 40, -43);
 
         // Stops spawns left over from a previous start or restart.
         if (spawnTrainsCoroutine != null)
