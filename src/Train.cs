@@ -50,7 +50,6 @@ public class Train : MonoBehaviour
     {
         EventManager.registerEventListener(EventType.OnTrainCrashEvent, disableTrain);
         EventManager.registerEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
-        EventManager.registerEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
 
         EventManager.registerEventListener(EventType.PauseGame, disableTrain);
         EventManager.registerEventListener(EventType.ContinueGame, enableTrain);
@@ -59,7 +58,6 @@ public class Train : MonoBehaviour
     void OnDisable()
     {
         EventManager.unregisterEventListener(EventType.OnTrainCrashEvent, disableTrain);
-        EventManager.unregisterEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
         EventManager.unregisterEventListener(EventType.OnEnterWrongStationEvent, disableTrain);
 
         EventManager.unregisterEventListener(EventType.PauseGame, disableTrain);
