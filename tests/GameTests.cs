@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job, through the scene and the commands of the start.
+/// What a player does, through the scene and the commands of the start.
 /// </summary>
 public class GameTests
 {

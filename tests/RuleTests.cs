@@ -9,7 +9,7 @@ using Xunit;
 using EventType = CustomEvents.EventType;
 
 /// <summary>
-/// The rules that the jobs rest on.
+/// The rules that play rests on.
 /// </summary>
 public class RuleTests
 {
